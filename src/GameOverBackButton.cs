@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class GameOverBackButton : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+	private void OnClick(){
+		// Clicks are ignored while the game over panel is inactive.
+		if (!transform.parent.gameObject.active){
+			return;
+		}
+		GameView.GetInstance().BackMainMenu();
+		MusicManager.GetInstance().PlayBGM(2, 100);
+	}
+}

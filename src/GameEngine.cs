@@ -365,7 +365,7 @@ public class GameEngine: MonoBehaviour
                     if (_timeBonusValue % _timeBonusStep == 0)
                     {
                        if (_timeFrameIndex % (timeBonusFrame*8) == 0)
-                            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_BONUS, 100, 2);
+                            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_CORNS, 100, 2);
 
                         UserManager.GetInstance().AddCorns(timeBonusFrame);
                     }
@@ -442,7 +442,7 @@ public class GameEngine: MonoBehaviour
             {
                 _pendingGameVictory = false;
                 GameView.GetInstance().StageVictory();
-                MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GAME_WIN, 100, 1);
+                MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STAGE_COMPLETE, 100, 1);
                 _gamePlaying = false;
             }
             return;
@@ -746,16 +746,16 @@ public class GameEngine: MonoBehaviour
             case 2:
                 break;
             case 3:
-                MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_FACTOR3, 100, 3);
+                MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMBO_3, 100, 3);
                 break;
             case 4:
-                MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_FACTOR4, 100, 3);
+                MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMBO_4, 100, 3);
                 break;
             case 5:
-                MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_FACTOR5, 100, 3);
+                MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMBO_5, 100, 3);
                 break;
             case 6:
-                MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_FACTOR6, 100, 3);
+                MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMBO_6, 100, 3);
                 break;
             case 7:
             case 8:
@@ -771,7 +771,7 @@ public class GameEngine: MonoBehaviour
             case 18:
             case 19:
             case 20:
-                MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_FACTOR7, 100, 3);
+                MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMBO_7, 100, 3);
                 break;
         }
         return magicFactor;
@@ -821,7 +821,7 @@ public class GameEngine: MonoBehaviour
 
         _gameStartTime = _gameStartTime.AddSeconds( second);
 
-        MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_TIME, 100, 3);
+        MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_MAGIC_CLOCK, 100, 3);
     }
 
     bool CheckCanMove(int xCo, int yCo)
@@ -890,19 +890,19 @@ public class GameEngine: MonoBehaviour
                 switch (value)
                 {
                     case 1:
-                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_BEAUTIFUL);
+                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_GREAT);
                         break;
 
                     case 2:
-                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_AMAZING);
+                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_AWESOME);
                         break;
 
                     case 3:
-                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_NICE);
+                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_GOOD_JOB);
                         break;
 
                     default :
-                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_NICE);
+                        MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_GOOD_JOB);
                         break;
 
                 }
@@ -995,7 +995,7 @@ public class GameEngine: MonoBehaviour
             ClearSelection();
 
             MinusTime(3);
-            MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_WRONG);
+            MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_WRONG_CLICK);
 
             FloatingTextManager.GetInstance().DisplayText("Wrong Click, - 3 second");
         }	//break clear
@@ -1656,40 +1656,40 @@ public class GameEngine: MonoBehaviour
             switch (stoneLeft)
             {
                 case 1:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_1, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_ONEMORESTONE, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_ONE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONE_LEFT, 100, 3, 25000);
                     break;
                 case 2:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_2, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_TWO, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 3:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_3, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_THREE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 4:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_4, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FOUR, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 5:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_5, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FIVE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 6:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_6, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SIX, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 7:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_7, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SEVEN, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 8:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_8, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_EIGHT, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
                 case 9:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_9, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMORESTONES, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_NINE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_STONES_LEFT, 100, 3, 25000);
                     break;
 
             }
@@ -1699,40 +1699,40 @@ public class GameEngine: MonoBehaviour
             switch (blankLeft)
             {
                 case 1:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_1, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_ONEMOREBLANK, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_ONE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCK_LEFT, 100, 3, 25000);
                     break;
                 case 2:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_2, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_TWO, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 3:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_3, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_THREE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 4:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_4, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FOUR, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 5:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_5, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FIVE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 6:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_6, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SIX, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 7:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_7, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SEVEN, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 8:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_8, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_EIGHT, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
                 case 9:
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_9, 100, 2);
-                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.SOUND_GIRL_TWOMOREBLANKS, 100, MusicManager.SOUND_HUMAN_VOICE_INDEX3, 25000);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_NINE, 100, 2);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_BLOCKS_LEFT, 100, 3, 25000);
                     break;
             }
         }
@@ -2189,7 +2189,7 @@ public class GameEngine: MonoBehaviour
             gold.alpha = 1f;
             gold.MarkAsChanged();
 
-            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_STOCK, 100, 3);
+            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_SAND, 100, 3);
         }
         else if (StageManager.GetInstance().BackgroundBlockWall2(xCo, yCo))
         {
@@ -2200,7 +2200,7 @@ public class GameEngine: MonoBehaviour
             sprite.alpha = 1f;
             sprite.MarkAsChanged();
 
-            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_ROCK, 100, 2);
+            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 
             GameObject destroyEffect = Instantiate(DestroyWallEffectPrefab) as GameObject;
             destroyEffect.transform.position = new Vector3(sprite.transform.position.x, sprite.transform.position.y,
@@ -2217,7 +2217,7 @@ public class GameEngine: MonoBehaviour
             sprite.alpha = 1f;
             sprite.MarkAsChanged();
 
-            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_ROCK, 100, 2);
+            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 
             GameObject destroyEffect = Instantiate(DestroyWallEffectPrefab) as GameObject;
             destroyEffect.transform.position = new Vector3(sprite.transform.position.x, sprite.transform.position.y,
@@ -2248,7 +2248,7 @@ public class GameEngine: MonoBehaviour
             sprite.alpha = 1f;
             sprite.MarkAsChanged();
 
-            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_ROCK, 100, 2);
+            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 
             GameObject destroyEffect = Instantiate(DestroyWallEffectPrefab) as GameObject;
             destroyEffect.transform.position = new Vector3 ( sprite.transform.position.x, sprite.transform.position.y, 
@@ -2266,7 +2266,7 @@ public class GameEngine: MonoBehaviour
             sprite.MarkAsChanged();
 
 
-            MusicManager.GetInstance().PlaySE(MusicManager.SOUND_SE_ROCK, 100, 2);
+            MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 
             GameObject destroyEffect = Instantiate(DestroyWallEffectPrefab) as GameObject;
             destroyEffect.transform.position = new Vector3(sprite.transform.position.x, sprite.transform.position.y,

@@ -54,6 +54,8 @@ public class GameView : MonoBehaviour {
 		
 		_pausePanel = transform.FindChild("Pause-Panel").GetComponent(typeof(UIPanel)) as UIPanel;
 		
+		_newScorePanel = transform.FindChild("NewScore-Panel").GetComponent(typeof(UIPanel)) as UIPanel;
+		
 		
 		// Panels start almost zero in size, not zero, and are tweened up to full size when shown.
 		_gameoverPanel.transform.localScale = scaleToAmt;

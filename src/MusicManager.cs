@@ -165,7 +165,7 @@ public class MusicManager : MonoBehaviour
   /// which becomes a full 1.0 on the source. An unknown id leaves clip null, and SoundTool then
   /// plays nothing.
   /// </summary>
-  public void PlayHumenVoice(int id, int volume, int source, ulong delayMsecond = 0) {
+  public void PlayHumenVoice(int id, int volume = 100, int source = 1, ulong delayMsecond = 0) {
     if (!SettingManager.GetInstance().IsSEEnable()) {
       return;
     }

@@ -146,7 +146,7 @@ public static class SoundTool
     return null;
   }
 
-  static public AudioSource PlaySoundSE2(AudioClip clip, float volume, float pitch, bool loop)
+  static public AudioSource PlaySoundSE2(AudioClip clip, float volume = 100, float pitch = 1, bool loop = false)
   {
     volume *= soundVolume;
     Debug.Log("PlaySoundSE2  enter volume = "+ volume);

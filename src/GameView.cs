@@ -420,6 +420,7 @@ public class GameView : MonoBehaviour {
 																		   "islocal", true));	
 																		   
 		_pause = false;															   
+		GameEngine.GetInstance().GameDestroy();
 		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAIN));
 	}
 	

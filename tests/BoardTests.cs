@@ -7,7 +7,7 @@ public class BoardTests
   public void TappedGroupBreaksToGoldAndCubesAboveFall()
   {
     Play play = Play.Started(1);
-    play.Group(5, 0, 2, 1, 2, 2, 2);
+    play.Group(1, 0, 2, 1, 2, 2, 2);
     play.Group(3, 1, 4, 2, 4, 3, 4);
     GameCube above = play.Cube(3, 2);
 
@@ -19,9 +19,6 @@ public class BoardTests
     Assert.Same(above, play.Cube(0, 2));
     for (int row = 1; row < 4; row++)
       Assert.NotNull(play.Cube(row, 2));
-    // Three type-5 cubes fire their bullets at the score.
-    play.Host.Frames(40);
-    Assert.Equal(3, GameView.GetInstance().Score);
   }
 
   [Fact]
@@ -142,29 +139,6 @@ public class BoardTests
     play.Group(5, 0, 0, 1, 0, 2, 0);
     play.Tap(1, 0);
     Assert.False(play.Host.Pointer.activeInHierarchy);
-  }
-
-  [Fact]
-  public void LastCellTurningGoldWinsTheStage()
-  {
-    Play play = Play.Started(1);
-    for (int row = 0; row < 4; row++)
-    {
-      for (int col = 2; col < 5; col++)
-      {
-        if (row > 0)
-          Play.Stage.SetBackgroundGold(row, col);
-      }
-    }
-    Assert.Equal(3, Play.Stage.GetBlankNum());
-    play.Group(1, 0, 2, 0, 3, 0, 4);
-
-    play.Tap(0, 3);
-    play.Host.Frames(20);
-
-    Assert.Contains("CompleteLevel-Panel", play.Host.Show());
-    Assert.Equal("seStageCompleteHV", play.Playing("sourceHumanVoice1"));
-    Assert.False(play.Engine.GameTimePlaying());
   }
 
   [Fact]

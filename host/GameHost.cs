@@ -135,7 +135,6 @@ public class GameHost
     Engine.tileWidth = TILE;
     Engine.tileHeight = TILE;
     Engine._cubeMoveSpeed = 100;
-    Engine._cubeTypeCount = GameEngine.GAME_CUBE_TYPE5;
     Engine.timeMode = true;
     Engine.cubePrefab = cube;
     Engine.cubeBackgroundPrefab = cubeBackground;

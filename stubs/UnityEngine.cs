@@ -170,11 +170,6 @@ namespace UnityEngine
       set { _activeSelf = value; }
     }
 
-    public bool activeSelf
-    {
-      get { return _activeSelf; }
-    }
-
     public bool activeInHierarchy
     {
       get
@@ -540,10 +535,6 @@ namespace UnityEngine
       this.z = z;
     }
 
-    public Vector3(float x, float y) : this(x, y, 0)
-    {
-    }
-
     public static Vector3 Scale(Vector3 a, Vector3 b)
     {
       return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -654,12 +645,7 @@ namespace UnityEngine
 
   public static class Random
   {
-    static System.Random _random = new System.Random();
-
-    public static int seed
-    {
-      set { _random = new System.Random(value); }
-    }
+    static readonly System.Random _random = new System.Random();
 
     /// <summary>
     /// min included, max excluded.

@@ -7,7 +7,11 @@ public class FlowTests
   [Fact]
   public void ClockStartsFromTheBoughtTimeAndAnnouncesIt()
   {
-    Play play = Play.Started(1);
+    Play play = new Play();
+    play.Host.Run("start 1");
+    for (int i = 0; i < 300 && play.Label("Time-Label") == "0"; i++)
+      play.Host.Frame();
+    Assert.Equal("5 : 00", play.Label("Time-Label"));
     Assert.Contains("textLabel: 5:00", play.Host.Show());
     Assert.Equal("seFive", play.Channel("sourceHumanVoice2").clip.name);
     Assert.Equal("seMinutes", play.Channel("sourceHumanVoice3").clip.name);

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The stage-1 tutorial pointer: it points at what a step is about, and stays hidden on the other
-/// stages.
+/// The stage-1 tutorial pointer: it points at what a step is about while a stage-1 game plays, and
+/// stays hidden once that game is over and on the other stages.
 /// </summary>
 public class TrainingManager : MonoBehaviour {
 	public const int STEP_1 = 1;
@@ -14,6 +14,11 @@ public class TrainingManager : MonoBehaviour {
 	void Start () {
 		_instance = this;
 		gameObject.active = false;
+	}
+
+	void Update () {
+		if (!GameEngine.GetInstance().GameTimePlaying() || StageManager.GetInstance().CurrentStage != StageManager.STAGE_1)
+			gameObject.active = false;
 	}
 
 	public static TrainingManager GetInstance(){

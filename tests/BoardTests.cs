@@ -125,7 +125,7 @@ public class BoardTests
   }
 
   [Fact]
-  public void TutorialPointerShowsOnStageOneOnly()
+  public void TutorialPointerShowsWhileAStageOneGamePlaysOnly()
   {
     Play play = Play.Started(1);
     Assert.True(play.Host.Pointer.activeInHierarchy);
@@ -135,10 +135,18 @@ public class BoardTests
     play.Host.Frames(5);
     Assert.StartsWith("tutorial pointer: at row 2 col", Line(play.Host.Show(), "tutorial"));
 
-    play = Play.Started(2);
+    play.Host.Escape();
+    play.Host.Frames(90);
+    play.Host.Click("Menu");
+    play.Host.Frames(60);
+    Assert.Equal("tutorial pointer: hidden", Line(play.Host.Show(), "tutorial").TrimEnd());
+
+    play.Host.Run("start 2");
+    play.Host.Frames(60);
+    play.Settle();
     play.Group(5, 0, 0, 1, 0, 2, 0);
     play.Tap(1, 0);
-    Assert.False(play.Host.Pointer.activeInHierarchy);
+    Assert.Equal("tutorial pointer: hidden", Line(play.Host.Show(), "tutorial").TrimEnd());
   }
 
   [Fact]

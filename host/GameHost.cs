@@ -322,6 +322,11 @@ public class GameHost
   public void Click(string name)
   {
     GameObject button = _buttons[name];
+    if (!OnScreen(button.transform))
+    {
+      _out.WriteLine(name + " is not on screen");
+      return;
+    }
     Frame(() => button.SendMessage("OnClick"));
   }
 

@@ -103,6 +103,7 @@ public class FlowTests
   {
     Play play = Play.Started(2);
     play.Host.Escape();
+    play.Host.Frames(60);
     play.Host.Click("Restart");
     Assert.StartsWith("view: map", play.Host.Show());
     Assert.Equal("Stage 2", play.Label("Map-Label"));
@@ -110,6 +111,7 @@ public class FlowTests
 
     play = Play.Started(2);
     play.Host.Escape();
+    play.Host.Frames(60);
     play.Host.Click("NewGame");
     play.Host.Frames(60);
     play.Settle();
@@ -120,6 +122,7 @@ public class FlowTests
     play.Group(1, 0, 0);
     play.Tap(0, 0);
     play.Host.Escape();
+    play.Host.Frames(60);
     play.Host.Click("Menu");
     Assert.StartsWith("view: greeting", play.Host.Show());
     play.Host.Run("start 2");
@@ -151,12 +154,16 @@ public class FlowTests
   public void NewHighScoreNameIsSavedAndShown()
   {
     Play play = Play.Started(1);
+    GameView.GetInstance().OnTimeupFadeInComplete();
+    play.Host.Frames(130);
     play.Host.Run("type ACE");
     play.Host.Click("OK");
     play.Host.Frames(130);
     Assert.Equal("ACE", Play.User.GetUserName());
     Assert.Equal(-768f, play.Host.NameInput.transform.parent.localPosition.x);
 
+    GameView.GetInstance().OnTimeupFadeInComplete();
+    play.Host.Frames(130);
     play.Host.Run("type");
     play.Host.Click("OK");
     Assert.Equal("HIGH SCORE", Play.User.GetUserName());

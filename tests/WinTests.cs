@@ -27,6 +27,8 @@ public class WinTests
   public void StageOneWonPaysTheSecondsLeftAndShowsTheMap()
   {
     Play play = Play.Started(1);
+    play.Host.Click("CompleteLevel");
+    Assert.Equal(1, Play.User.Stage);
     LastGroupLeft(play, 0, 2, 0, 3, 0, 4);
 
     play.Tap(0, 3);

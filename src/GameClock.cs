@@ -22,9 +22,8 @@ public class GameClock : MonoBehaviour {
 		_timeLabel = transform.FindChild("Time-Label").GetComponent(typeof(UILabel)) as UILabel; 
 		_timeLabel.text = "0";
 		
-		// Starting at 60 keeps the 30-second tick rule below from firing until the count really
-		// changes.
-		_lastSecond = 60;
+		// Starting at -1, a count no second shows, lets every mark below fire on its first frame.
+		_lastSecond = -1;
 	}
 	
 	// Update is called once per frame

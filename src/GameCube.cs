@@ -145,7 +145,7 @@ public class GameCube : MonoBehaviour
 			bool showed = false;
 			_pendingDestroyFrameCount++;
 			// Fires exactly once, on frame 1 + _delayFrames; DestroyMe can raise _delayFrames
-			// while pending, which pushes this frame later.
+			// while pending and before this frame, which pushes it later.
 			if (_pendingDestroyFrameCount == PENDING_DESTROY_FRAME_COUNT + _delayFrames)
 			{
 				showed = InvokeDestroyEffect();
@@ -260,7 +260,7 @@ public class GameCube : MonoBehaviour
 					}
 					else
 					{
-						transform.localPosition = new Vector3(transform.localPosition.x - MoveSpeed ,transform.localPosition.y,0);
+						transform.localPosition = new Vector3(transform.localPosition.x - Mathf.Min(MoveSpeed, transform.localPosition.x - v.x) ,transform.localPosition.y,0);
 					}
 				}
 				else 
@@ -271,7 +271,7 @@ public class GameCube : MonoBehaviour
 					}
 					else
 					{
-						transform.localPosition = new Vector3(transform.localPosition.x  + MoveSpeed,transform.localPosition.y,0);
+						transform.localPosition = new Vector3(transform.localPosition.x  + Mathf.Min(MoveSpeed, v.x - transform.localPosition.x),transform.localPosition.y,0);
 
 					}
 				}
@@ -289,7 +289,7 @@ public class GameCube : MonoBehaviour
 					}
 					else
 					{
-						transform.localPosition = new Vector3(transform.localPosition.x ,transform.localPosition.y - MoveSpeed,0);
+						transform.localPosition = new Vector3(transform.localPosition.x ,transform.localPosition.y - Mathf.Min(MoveSpeed, transform.localPosition.y - v.y),0);
 					}
 				}
 				else 
@@ -300,7 +300,7 @@ public class GameCube : MonoBehaviour
 					}
 					else
 					{
-						transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y  + MoveSpeed,0);
+						transform.localPosition = new Vector3(transform.localPosition.x,transform.localPosition.y  + Mathf.Min(MoveSpeed, v.y - transform.localPosition.y),0);
 						
 					}
 				}
@@ -1022,15 +1022,15 @@ public class GameCube : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// A repeat call while pending keeps the larger delay and leaves the recorded cell and position
-	/// as they were.
+	/// A repeat call while pending keeps the larger delay until the destroy effect has fired, and
+	/// leaves the recorded cell and position as they were.
 	/// </summary>
 	public void DestroyMe(int delayFrames)
 	{
 		StopSniff();
 		if(_pendingDestroy)
 		{
-			if(delayFrames > _delayFrames)
+			if(delayFrames > _delayFrames && _pendingDestroyFrameCount < PENDING_DESTROY_FRAME_COUNT + _delayFrames)
 			{
 				_delayFrames = delayFrames;
 			}

@@ -27,7 +27,7 @@ public class GameCubeBackground : MonoBehaviour
 		_yCo = (int)(transform.localPosition.x / GameEngine.GetInstance().tileWidth );	
 		
 		// Wall cells stop the tap unless their wall is of type 1 or 2, which the hammer can
-		// strike. Cells without a wall go on through.
+		// strike. Cells without a wall go on through only when blank, which the hammer gilds.
 		if(StageManager.GetInstance().BackgroundBlockWall(_xCo,_yCo))
 		{
 			if(! StageManager.GetInstance().BackgroundBlockWall1(_xCo,_yCo)
@@ -35,6 +35,10 @@ public class GameCubeBackground : MonoBehaviour
 			{
 				return;
 			}
+		}
+		else if(! StageManager.GetInstance().BackgroundBlockBlank(_xCo,_yCo))
+		{
+			return;
 		}
 		
 		if(GameEngine.GetInstance().ChuiMode)

@@ -1270,7 +1270,7 @@ public class GameEngine: MonoBehaviour
         GameObject item = null;
         bool[] rowStatus = new bool[row];
 
-        for (int i = 0; i < GAME_CUBE_TYPE7; i++)
+        for (int i = 0; i < row; i++)
         {
             rowStatus[i] = false;
         }
@@ -1300,7 +1300,7 @@ public class GameEngine: MonoBehaviour
         {
             int i = 0;
 
-            for (i = 0; i < GAME_CUBE_TYPE7; i++)
+            for (i = 0; i < row; i++)
             {
                 if (rowStatus[i] == false)
                 {
@@ -1412,9 +1412,9 @@ public class GameEngine: MonoBehaviour
                     for (int X = xCo - 1; X >= 0; X--)
                     {
                         if (_data[X, yCo] == GAME_CUBE_NONE && StageManager.GetInstance().BackgroundBlockWall(X, yCo) == false
-                            && StageManager.GetInstance().BackgroundBlockChain(xCo - 1, yCo) == false
-                           && StageManager.GetInstance().BackgroundBlockDChain(xCo - 1, yCo) == false
-                           && StageManager.GetInstance().BackgroundBlockTChain(xCo - 1, yCo) == false)
+                            && StageManager.GetInstance().BackgroundBlockChain(X, yCo) == false
+                           && StageManager.GetInstance().BackgroundBlockDChain(X, yCo) == false
+                           && StageManager.GetInstance().BackgroundBlockTChain(X, yCo) == false)
                         {
                             N++;
                         }
@@ -2670,20 +2670,14 @@ public class GameEngine: MonoBehaviour
     {
         _gamePause = true;
 
-        if (timeMode == true)
-        {
-            backupPauseTime = System.DateTime.Now;
-        }
+        backupPauseTime = System.DateTime.Now;
     }
 
     public void GameResume()
     {
-        if (timeMode == true)
-        {
-            DateTime timeNow = System.DateTime.Now;
+        DateTime timeNow = System.DateTime.Now;
 
-            _gameStartTime = _gameStartTime.AddMilliseconds(timeNow.Subtract(backupPauseTime).TotalMilliseconds);
-        }
+        _gameStartTime = _gameStartTime.AddMilliseconds(timeNow.Subtract(backupPauseTime).TotalMilliseconds);
         _gamePause = false;
     }
 

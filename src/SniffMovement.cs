@@ -58,7 +58,7 @@ public class SniffMovement : MonoBehaviour {
 					if (redFocusSniffOffset > RED_FOCUS_SNIFF_MAX)
 					{
 						redFocusSniffUP = false;
-						redFocusSniffOffset = RED_FOCUS_SNIFF_MAX + 2;
+						redFocusSniffOffset = RED_FOCUS_SNIFF_MAX;
 					}
 				}
 				else

@@ -637,6 +637,11 @@ namespace UnityEngine
       return (float)Math.Floor(f);
     }
 
+    public static float Min(float a, float b)
+    {
+      return Math.Min(a, b);
+    }
+
     public static float Sqrt(float f)
     {
       return (float)Math.Sqrt(f);

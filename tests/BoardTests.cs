@@ -11,7 +11,11 @@ public class BoardTests
     play.Group(3, 1, 4, 2, 4, 3, 4);
     GameCube above = play.Cube(3, 2);
 
-    play.Tap(1, 2);
+    play.Host.Touch(1, 2);
+    play.Host.Frames(3);
+    // A longer delay asked for once the break's effect has shown changes nothing.
+    play.Cube(0, 2).DestroyMe(5);
+    play.Settle();
 
     Assert.Equal("G", play.Cell(0, 2).Split('/')[1]);
     Assert.Equal("G", play.Cell(1, 2).Split('/')[1]);

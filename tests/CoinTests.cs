@@ -99,6 +99,8 @@ public class CoinTests
     Assert.Equal("-/.", play.Cell(3, 1));
     Strike(play, 3, 1);
     Assert.Equal("-/G", play.Cell(3, 1));
+    // A gold cell has nothing left for the hammer and costs nothing.
+    Strike(play, 3, 1);
     Assert.Equal(1150 - 3 * 100, Play.User.Corns);
   }
 

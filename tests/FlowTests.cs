@@ -76,6 +76,7 @@ public class FlowTests
   public void PauseStopsTheClockUntilResume()
   {
     Play play = Play.Started(1);
+    play.Engine.timeMode = false;
     play.Host.Escape();
     Assert.True(play.Engine.IsGamePause());
     Assert.Equal("buttonClick", play.Playing("sourceSE2"));

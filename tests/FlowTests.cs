@@ -76,6 +76,7 @@ public class FlowTests
   public void PauseStopsTheClockUntilResume()
   {
     Play play = Play.Started(1);
+    // The scene plays in timeMode; the paused time is given back without it too.
     play.Engine.timeMode = false;
     play.Host.Escape();
     Assert.True(play.Engine.IsGamePause());

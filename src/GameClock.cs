@@ -52,7 +52,7 @@ public class GameClock : MonoBehaviour {
 
 			if(remainSecs % 2 == 0 && remainSecs != 0)
 			{
-				MusicManager.GetInstance().PlaySE(17, 100, 2);
+				MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_WARNING, 100, 2);
 			}
 		}
 		
@@ -61,8 +61,8 @@ public class GameClock : MonoBehaviour {
 		if(remainSecs == 7 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(7, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SEVEN, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 
 			FloatingTextManager.GetInstance().DisplayText("7:00");
 		}
@@ -70,40 +70,40 @@ public class GameClock : MonoBehaviour {
 		if(remainSecs == 6 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(6, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SIX, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("6:00");
 		}
 		if(remainSecs == 5 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(5, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FIVE, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("5:00");
 		}
 		if(remainSecs == 4 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(4, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_FOUR, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("4:00");
 		}
 		if(remainSecs == 3 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(3, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_THREE, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("3:00");
 		}
 		if(remainSecs == 2 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(2, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(17, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_TWO, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTES, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("2:00");
 		}
@@ -111,8 +111,8 @@ public class GameClock : MonoBehaviour {
 		if(remainSecs == 1 * 60 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(1, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(16, 100, 3, 25000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_ONE, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_MINUTE, 100, 3, 25000);
 			
 			FloatingTextManager.GetInstance().DisplayText("1:00");
 		}
@@ -121,8 +121,8 @@ public class GameClock : MonoBehaviour {
 		if(remainSecs == 31 && remainSecs != _lastSecond)
 		{
 			_lastSecond = remainSecs;
-			MusicManager.GetInstance().PlayHumenVoice(22, 100, 2, 0);
-			MusicManager.GetInstance().PlayHumenVoice(18, 100, 3, 30000);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_THIRTY, 100, 2, 0);
+			MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_SECONDS, 100, 3, 30000);
 			
 			FloatingTextManager.GetInstance().DisplayText("0:30");
 		}

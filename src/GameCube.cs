@@ -149,7 +149,7 @@ public class GameCube : MonoBehaviour
 			if (_pendingDestroyFrameCount == PENDING_DESTROY_FRAME_COUNT + _delayFrames)
 			{
 				showed = InvokeDestroyEffect();
-				MusicManager.GetInstance().PlaySE(20, 100, 3);
+				MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_SAND, 100, 3);
 			}
 			
 			// True only when a chain was broken instead of the tile, so the tile survives, stops
@@ -239,7 +239,7 @@ public class GameCube : MonoBehaviour
 				if(!_falled)
 				{
 					_falled = true;
-					MusicManager.GetInstance().PlaySE(2, 100, 3);
+					MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_FALL_GROUND, 100, 3);
 				}
 				return;
 			}
@@ -636,7 +636,7 @@ public class GameCube : MonoBehaviour
 			StageManager.GetInstance().SetBackgroundBlank(_xCo, _yCo);		
 			GameEngine.GetInstance().NotifyCubeNChained(_xCo, _yCo, _type,gameObject);
 
-			MusicManager.GetInstance().PlaySE(16, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_CHAIN_OUT, 100, 2);
 			return;
 		}
 		else if(StageManager.GetInstance().BackgroundBlockDChain(_xCo, _yCo))
@@ -646,7 +646,7 @@ public class GameCube : MonoBehaviour
 			EnableChain1();	
 			StageManager.GetInstance().SetBackgroundChain1(_xCo, _yCo);
 			
-			MusicManager.GetInstance().PlaySE(16, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_CHAIN_OUT, 100, 2);
 			return;
 		}
 		else if(StageManager.GetInstance().BackgroundBlockTChain(_xCo, _yCo))
@@ -656,7 +656,7 @@ public class GameCube : MonoBehaviour
 			EnableChain2();	
 			StageManager.GetInstance().SetBackgroundChain2(_xCo, _yCo);
 			
-			MusicManager.GetInstance().PlaySE(21, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 			
 			GameObject effect = Instantiate(DestroyRockPrefab) as GameObject;	
 			effect.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z - 0.1f);
@@ -700,7 +700,7 @@ public class GameCube : MonoBehaviour
 		// The type must be cleared after InvokeCubeAttack, which reads it to choose the bullet.
 		SetCubeType(0);
 		
-		MusicManager.GetInstance().PlaySE(3, 100, 1);
+		MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_DESTROY, 100, 1);
 		
 		GameEngine.GetInstance().NotifyCubeDestroyed(_xCo, _yCo, gameObject, _xCo, _yCo, true);
 		
@@ -735,7 +735,7 @@ public class GameCube : MonoBehaviour
 			StageManager.GetInstance().SetBackgroundBlank(_xCo, _yCo);		
 			GameEngine.GetInstance().NotifyCubeNChained(_xCo, _yCo, _type,gameObject);
 			
-			MusicManager.GetInstance().PlaySE(16, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_CHAIN_OUT, 100, 2);
 			
 			return true;
 		}
@@ -746,7 +746,7 @@ public class GameCube : MonoBehaviour
 			EnableChain1();	
 			StageManager.GetInstance().SetBackgroundChain1(_xCo, _yCo);
 
-			MusicManager.GetInstance().PlaySE(16, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_CHAIN_OUT, 100, 2);
 			return true;
 		}
 		else if(StageManager.GetInstance().BackgroundBlockTChain(_xCo, _yCo))
@@ -756,7 +756,7 @@ public class GameCube : MonoBehaviour
 			EnableChain2();	
 			StageManager.GetInstance().SetBackgroundChain2(_xCo, _yCo);
 			
-			MusicManager.GetInstance().PlaySE(21, 100, 2);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_ROCK, 100, 2);
 			
 			GameObject effect = Instantiate(DestroyRockPrefab) as GameObject;	
 			effect.transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z - 0.1f);

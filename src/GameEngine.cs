@@ -468,7 +468,7 @@ public class GameEngine: MonoBehaviour
                     GameView.GetInstance().TimeUp();
 
 
-                    MusicManager.GetInstance().PlayHumenVoice(CUBE_DAMAGE, 100, 1);
+                    MusicManager.GetInstance().PlayHumenVoice(MusicManager.HUMAN_VOICE_GAME_OVER, 100, 1);
                     _gamePlaying = false;
                 }
             }

@@ -18,6 +18,6 @@ public class GameOverBackButton : MonoBehaviour {
 			return;
 		}
 		GameView.GetInstance().BackMainMenu();
-		MusicManager.GetInstance().PlayBGM(2, 100);
+		MusicManager.GetInstance().PlayBGM(MusicManager.BGM_CLIP_MAINMENU, 100);
 	}
 }

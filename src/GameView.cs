@@ -147,7 +147,7 @@ public class GameView : MonoBehaviour {
 																		  "onComplete", "OnCompleteLevelFadeInComplete",
 																		  "onCompleteTarget", gameObject));	
 																		  
-		MusicManager.GetInstance().PlaySE(22, 100, 2);
+		MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_COMPLETE, 100, 2);
 	}
 	
 	/// <summary>
@@ -272,7 +272,7 @@ public class GameView : MonoBehaviour {
 	
 	public void NextStage(){
 		
-		MusicManager.GetInstance().PlaySE(15, 100, 2);
+		MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_STAGE_COMPLETE, 100, 2);
 		iTween.ScaleTo(_nextStagePanel.gameObject, iTween.Hash("scale", new Vector3(0.2f, 0.2f, 0.2f), 
 																		  "time", tweenOutTime, 
 																		  "islocal", true,

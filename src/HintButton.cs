@@ -23,7 +23,7 @@ public class HintButton : MonoBehaviour {
 			return;
 		}
 
-			MusicManager.GetInstance().PlaySE(14, 100, 3);
+			MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_MGIC_ORIG, 100, 3);
 		GameEngine.GetInstance().ShowHintEx();
 		
 		// Coins are taken after the hint is shown; the check above rules out going below the cost.

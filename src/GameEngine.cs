@@ -841,7 +841,7 @@ public class GameEngine: MonoBehaviour
     }
 
     // break clear  return breakNum
-    int CheckBocksMatch(int xCo, int yCo, int type)
+    int CheckBlocksMatch(int xCo, int yCo, int type)
     {
         int breakNum = 0;
         if (xCo < 0 || xCo >= row)
@@ -871,10 +871,10 @@ public class GameEngine: MonoBehaviour
         breakNum++;
         thisCube.Focus = true;
 
-        breakNum = breakNum + CheckBocksMatch(xCo - 1, yCo, type);
-        breakNum = breakNum + CheckBocksMatch(xCo + 1, yCo, type);
-        breakNum = breakNum + CheckBocksMatch(xCo, yCo - 1, type);
-        breakNum = breakNum + CheckBocksMatch(xCo, yCo + 1, type);
+        breakNum = breakNum + CheckBlocksMatch(xCo - 1, yCo, type);
+        breakNum = breakNum + CheckBlocksMatch(xCo + 1, yCo, type);
+        breakNum = breakNum + CheckBlocksMatch(xCo, yCo - 1, type);
+        breakNum = breakNum + CheckBlocksMatch(xCo, yCo + 1, type);
         return breakNum;
     }
 
@@ -981,7 +981,7 @@ public class GameEngine: MonoBehaviour
         GameCube itemCube = cube.GetComponent(typeof(GameCube)) as GameCube;
 
 
-        int breakNum = CheckBocksMatch(xCo, yCo, itemCube.GetCubeType());
+        int breakNum = CheckBlocksMatch(xCo, yCo, itemCube.GetCubeType());
 
 
         if (breakNum >= 3)
@@ -1472,7 +1472,7 @@ public class GameEngine: MonoBehaviour
 
     }
 
-    bool CheckIfCanWitchSingle(int xCo, int yCo, int type)
+    bool CheckIfCanSwitchSingle(int xCo, int yCo, int type)
     {
 
         int sameCubeNum;
@@ -1620,9 +1620,7 @@ public class GameEngine: MonoBehaviour
 
                 thisCube = _cubeData[i, j].GetComponent(typeof(GameCube)) as GameCube;
 
-                int num = CheckBocksMatch(i, j, thisCube.GetCubeType());
-
-                if (num  >= 3)
+                if (CheckBlocksMatch(i, j, thisCube.GetCubeType()) >= 3)
                 {
                     StoreHintEx();
                     if(StageManager.GetInstance().CurrentStage == StageManager.STAGE_1)
@@ -1772,7 +1770,7 @@ public class GameEngine: MonoBehaviour
                     _data[i, j] = _data[i - 1, j];
                 }
 
-                if (!StageManager.GetInstance().BackgroundBlockChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockDChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockTChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockWall(i - 1, j) && CheckIfCanWitchSingle(i - 1, j, type))
+                if (!StageManager.GetInstance().BackgroundBlockChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockDChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockTChain(i-1, j) && !StageManager.GetInstance().BackgroundBlockWall(i - 1, j) && CheckIfCanSwitchSingle(i - 1, j, type))
                 {
                     UnityEngine.Debug.Log("CheckIfCanSwitch 1  i=" + i + ",j=" + j+ " - 1");
                     _data[i, j] = type;
@@ -1804,7 +1802,7 @@ public class GameEngine: MonoBehaviour
                     _data[i, j] = _data[i + 1, j];
                 }
 
-                if (!StageManager.GetInstance().BackgroundBlockChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockDChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockTChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockWall(i + 1, j) && CheckIfCanWitchSingle(i + 1, j, type))
+                if (!StageManager.GetInstance().BackgroundBlockChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockDChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockTChain(i + 1, j) && !StageManager.GetInstance().BackgroundBlockWall(i + 1, j) && CheckIfCanSwitchSingle(i + 1, j, type))
                 {
                     UnityEngine.Debug.Log("CheckIfCanSwitch 3  i=" + i + ",j=" + j+ " - 2");
                     _data[i, j] = type;
@@ -1822,7 +1820,7 @@ public class GameEngine: MonoBehaviour
                 {
                     _data[i, j] = _data[i, j - 1];
                 }
-                if (!StageManager.GetInstance().BackgroundBlockChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockDChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockTChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockWall(i, j - 1) && CheckIfCanWitchSingle(i, j - 1, type))
+                if (!StageManager.GetInstance().BackgroundBlockChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockDChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockTChain(i, j - 1) && !StageManager.GetInstance().BackgroundBlockWall(i, j - 1) && CheckIfCanSwitchSingle(i, j - 1, type))
                 {
                     _data[i, j] = type;
                     StoreHint(i, j, HINT_DRECTION_LEFT);
@@ -1853,7 +1851,7 @@ public class GameEngine: MonoBehaviour
                 {
                     _data[i, j] = _data[i, j + 1];
                 }
-                if (!StageManager.GetInstance().BackgroundBlockChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockDChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockTChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockWall(i, j + 1) && CheckIfCanWitchSingle(i, j + 1, type))
+                if (!StageManager.GetInstance().BackgroundBlockChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockDChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockTChain(i, j + 1) && !StageManager.GetInstance().BackgroundBlockWall(i, j + 1) && CheckIfCanSwitchSingle(i, j + 1, type))
                 {
                     UnityEngine.Debug.Log("CheckIfCanSwitch 7  i=" + i + ",j=" + j+ " - 4");
                     _data[i, j] = type;

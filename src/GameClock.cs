@@ -42,13 +42,13 @@ public class GameClock : MonoBehaviour {
 		// Elapsed time is floored to whole seconds, so 45999 ms of 90 s still shows 45 left.
 		int remainSecs = (int)((totalTime) - Mathf.Floor((float)(mSecs/1000)));
 
-		_timeLabel.text = ((int)remainSecs/60).ToString() + " : " + ((int)remainSecs%60).ToString("00");
+		_timeLabel.text = (remainSecs/60).ToString() + " : " + (remainSecs%60).ToString("00");
 
 		// From 30 seconds down, each new second is recorded once, and a tick plays on even seconds
 		// other than 0.
 		if(remainSecs <= 30 && remainSecs != _lastSecond)
 		{
-			_lastSecond = (int)remainSecs;
+			_lastSecond = remainSecs;
 
 			if(remainSecs % 2 == 0 && remainSecs != 0)
 			{
@@ -136,7 +136,7 @@ public class GameClock : MonoBehaviour {
 
 		int remainSecs = totalTime - (int)Mathf.Floor((float)(mSecs/1000));
 		
-		_timeLabel.text = ((int)remainSecs/60).ToString() + ":" + ((int)remainSecs % 60).ToString();
+		_timeLabel.text = (remainSecs/60).ToString() + ":" + (remainSecs % 60).ToString();
 
 		_fillSprite.MarkAsChanged();
 	}

@@ -512,7 +512,7 @@ public class GameCube : MonoBehaviour
 				if(Input.touchCount>0)
 				{
 					Debug.Log("GameCube onPress  touchCount>0");
-					end = (Vector3)Input.GetTouch(0).position;
+					end = Input.GetTouch(0).position;
 				}
 				else
 				{

@@ -126,7 +126,7 @@ public class GameView : MonoBehaviour {
 		Debug.Log("OnGameOverScaleOutComplete  enter");	
 		GameEngine.GetInstance().GameDestroy();
 		
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAIN));
+		UIManager.GetInstance().ShowView(UIManager.VIEW_MAIN);
 
 	}
 	
@@ -173,7 +173,7 @@ public class GameView : MonoBehaviour {
 	
 	public void NotifyGameClearFinishExt()
 	{
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_LEVEL_FINISH));
+		UIManager.GetInstance().ShowView(UIManager.VIEW_LEVEL_FINISH);
 		
 		(_nextStagePanel.GetComponent(typeof(NextStageClick)) as NextStageClick).SetStage(_stage+1);
 		
@@ -194,14 +194,14 @@ public class GameView : MonoBehaviour {
 		// big-level screen is shown instead of the map.
 		if ((UserManager.GetInstance().Stage) % MapPanel.GetInstance().CityNumPerStage == 1){
 			GameEngine.GetInstance().GameDestroy();
-			UIManager.GetInstance().ShowView((int)(UIManager.VIEW_BIG_LEVEL_FINISH));
+			UIManager.GetInstance().ShowView(UIManager.VIEW_BIG_LEVEL_FINISH);
 			return;
 		}	
 		
 		GameEngine.GetInstance().GameDestroy();
 		
 		MapPanel.GetInstance().GoStage(UserManager.GetInstance().Stage);
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAP));
+		UIManager.GetInstance().ShowView(UIManager.VIEW_MAP);
 	
 	}
 	
@@ -324,7 +324,7 @@ public class GameView : MonoBehaviour {
 		GameEngine.GetInstance().GameDestroy();
 		
 		MapPanel.GetInstance().GoStage(UserManager.GetInstance().Stage);
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAP));																		   
+		UIManager.GetInstance().ShowView(UIManager.VIEW_MAP);																		   
 		
 	}
 	
@@ -421,14 +421,14 @@ public class GameView : MonoBehaviour {
 																		   
 		_pause = false;															   
 		GameEngine.GetInstance().GameDestroy();
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAIN));
+		UIManager.GetInstance().ShowView(UIManager.VIEW_MAIN);
 	}
 	
 	public void BackMainMenu(){
 		iTween.MoveTo(_gameOverPanel.gameObject, iTween.Hash("position", new Vector3(768,0,0), 
 																		   "time", 2, 
 																		   "islocal", true));																	
-		UIManager.GetInstance().ShowView((int)(UIManager.VIEW_MAIN));
+		UIManager.GetInstance().ShowView(UIManager.VIEW_MAIN);
 	}
 	
 	public void NewScoreInputComplete(string name){

@@ -670,25 +670,25 @@ public class GameCube : MonoBehaviour
 		
 		switch(_type)
 		{
-		case 1 :
+		case GameEngine.GAME_CUBE_TYPE1 :
 			destroyEffect = Instantiate(DestroyEffectRed) as GameObject;	
 			break;
-		case 2 :
+		case GameEngine.GAME_CUBE_TYPE2 :
 			destroyEffect = Instantiate(DestroyEffectPurple) as GameObject;
 			break;
-		case 3 :
+		case GameEngine.GAME_CUBE_TYPE3 :
 			destroyEffect = Instantiate(DestroyEffectGreen) as GameObject;
 			break;
-		case 4 :
+		case GameEngine.GAME_CUBE_TYPE4 :
 			destroyEffect = Instantiate(DestroyEffectYellow) as GameObject;
 			break;
-		case 5 :
+		case GameEngine.GAME_CUBE_TYPE5 :
 			destroyEffect = Instantiate(DestroyEffectBlue) as GameObject;
 			break;
-		case 6 :
+		case GameEngine.GAME_CUBE_TYPE6 :
 			destroyEffect = Instantiate(DestroyEffectOri) as GameObject;
 			break;
-		case 7 :
+		case GameEngine.GAME_CUBE_TYPE7 :
 			destroyEffect = Instantiate(DestroyEffectOri) as GameObject;
 			break;
 		}
@@ -698,7 +698,7 @@ public class GameCube : MonoBehaviour
 		InvokeCubeAttack();
 		
 		// The type must be cleared after InvokeCubeAttack, which reads it to choose the bullet.
-		SetCubeType(0);
+		SetCubeType(GameEngine.GAME_CUBE_NONE);
 		
 		MusicManager.GetInstance().PlaySE(MusicManager.SE_CLIP_DESTROY, 100, 1);
 		
@@ -766,25 +766,25 @@ public class GameCube : MonoBehaviour
 					
 		switch(_type)
 		{
-		case 1 :
+		case GameEngine.GAME_CUBE_TYPE1 :
 			destroyEffect = Instantiate(DestroyEffectRed) as GameObject;
 			break;
-		case 2 :
+		case GameEngine.GAME_CUBE_TYPE2 :
 			destroyEffect = Instantiate(DestroyEffectPurple) as GameObject;
 			break;
-		case 3 :
+		case GameEngine.GAME_CUBE_TYPE3 :
 			destroyEffect = Instantiate(DestroyEffectGreen) as GameObject;
 			break;
-		case 4 :
+		case GameEngine.GAME_CUBE_TYPE4 :
 			destroyEffect = Instantiate(DestroyEffectYellow) as GameObject;
 			break;
-		case 5 :
+		case GameEngine.GAME_CUBE_TYPE5 :
 			destroyEffect = Instantiate(DestroyEffectBlue) as GameObject;
 			break;
-		case 6 :
+		case GameEngine.GAME_CUBE_TYPE6 :
 			destroyEffect = Instantiate(DestroyEffectOri) as GameObject;
 			break;
-		case 7 :
+		case GameEngine.GAME_CUBE_TYPE7 :
 			destroyEffect = Instantiate(DestroyEffectOri) as GameObject;
 			break;
 		}
@@ -793,7 +793,7 @@ public class GameCube : MonoBehaviour
 		
 		InvokeCubeAttack();
 		
-		SetCubeType(0);
+		SetCubeType(GameEngine.GAME_CUBE_NONE);
 		
 			
 		
@@ -806,7 +806,7 @@ public class GameCube : MonoBehaviour
 		GameObject bulet = null;
 		
 		// Only type 5 fires a score bullet, worth 1.
-		if(_type == 5)
+		if(_type == GameEngine.GAME_CUBE_TYPE5)
 		{
 			bulet = Instantiate(GameEngine.GetInstance().cubeBuletFire) as GameObject;
 		}
@@ -925,49 +925,49 @@ public class GameCube : MonoBehaviour
 		
 		switch(_type)
 		{
-		case 1 :
+		case GameEngine.GAME_CUBE_TYPE1 :
 			ib.normalSprite = "Cube1";
 			ib.hoverSprite = "Cube1";
 			ib.pressedSprite = "Cube1";
 			
 			bis.spriteName = "Cube1";
 			break;
-		case 2 :
+		case GameEngine.GAME_CUBE_TYPE2 :
 			ib.normalSprite = "Cube2";
 			ib.hoverSprite = "Cube2";
 			ib.pressedSprite = "Cube2";
 			
 			bis.spriteName = "Cube2";
 			break;
-		case 3 :
+		case GameEngine.GAME_CUBE_TYPE3 :
 			ib.normalSprite = "Cube3";
 			ib.hoverSprite = "Cube3";
 			ib.pressedSprite = "Cube3";
 			
 			bis.spriteName = "Cube3";
 			break;
-		case 4 :
+		case GameEngine.GAME_CUBE_TYPE4 :
 			ib.normalSprite = "Cube4";
 			ib.hoverSprite = "Cube4";
 			ib.pressedSprite = "Cube4";
 			
 			bis.spriteName = "Cube4";
 			break;
-		case 5 :
+		case GameEngine.GAME_CUBE_TYPE5 :
 			ib.normalSprite = "Cube5";
 			ib.hoverSprite = "Cube5";
 			ib.pressedSprite = "Cube5";
 			
 			bis.spriteName = "Cube5";
 			break;
-		case 6 :
+		case GameEngine.GAME_CUBE_TYPE6 :
 			ib.normalSprite = "Cube6";
 			ib.hoverSprite = "Cube6";
 			ib.pressedSprite = "Cube6";
 			
 			bis.spriteName = "Cube6";
 			break;
-		case 7 :
+		case GameEngine.GAME_CUBE_TYPE7 :
 			ib.normalSprite = "Cube7";
 			ib.hoverSprite = "Cube7";
 			ib.pressedSprite = "Cube7";

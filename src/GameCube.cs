@@ -320,7 +320,7 @@ public class GameCube : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Cube the sniff.
+	/// Runs the tile's idle wobble, or starts one at random.
 	/// </summary>
 	void CheckSniff()
 	{

@@ -669,7 +669,7 @@ public class GameEngine: MonoBehaviour
         StageCompletePanel.GetInstance().Show(false);
         ToState(GAME_STATE_INIT);
 
-        //初期化當前分次
+        // Start timing the round unless one is already playing
         if (_gamePlaying == false)
             _gameStartTime = DateTime.Now;
 

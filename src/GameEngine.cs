@@ -31,7 +31,6 @@ public class GameEngine: MonoBehaviour
 
 
     const int BIRTH_PLACE_OFFSET = 800;
-    const int CUBE_DAMAGE = 15;
 
     //Game states
     const int GAME_STATE_NONE = 0;
